@@ -283,6 +283,7 @@ namespace TorneLor.repository
                         {
                             resultado.Noks += 1;
                             resultado.Errores.Add(SetErrorArchivo(nombreArchivo, "Error al guardar el archivo, revisar que el nombre del archivo este correcto."));
+                            continue;
                         }
 
                         string nombreArchivoExcel = nombreArchivo.Replace(".asc", ".xlsx");
@@ -353,7 +354,7 @@ namespace TorneLor.repository
                                                 // Marks that data rows get a second combined value
                                                 // built from fields 5, 6 and 7. See
                                                 // GetLineArchivo701.
-                                                dataLine.Insert(6, "No de pedimento anterior");
+                                                dataLine.Insert(7, "No de pedimento anterior");
                                             }
                                         }
                                         dataTable.Add(dataLine);
@@ -385,6 +386,7 @@ namespace TorneLor.repository
                                                     dataLine.Insert(0, "No de pedimento");
 
                                                     dataTable.Add(dataLine);
+                                                    i++;
                                                     continue;
                                                 }
                                             }
@@ -530,6 +532,7 @@ namespace TorneLor.repository
                     {
                         resultado.Noks += 1;
                         resultado.Errores.Add(SetErrorArchivo(nombreArchivo, "Error al guardar el archivo, revisar que el nombre del archivo este correcto."));
+                        continue;
                     }
 
                     string nombreArchivoExcel = nombreArchivo.Replace(".asc", ".xlsx");
@@ -584,7 +587,7 @@ namespace TorneLor.repository
                                         if (dataLine[8].ToLower() == "seccionaduaneraanterior" && dataLine[6].ToLower() == "pedimentoanterior" && dataLine[7].ToLower() == "patenteanterior")
                                         {
                                             concatenar701 = true;
-                                            dataLine.Insert(6, "No de pedimento anterior");
+                                            dataLine.Insert(7, "No de pedimento anterior");
                                         }
                                     }
                                     dataTable.Add(dataLine);
@@ -611,6 +614,7 @@ namespace TorneLor.repository
                                                 dataLine.Insert(0, "No de pedimento");
 
                                                 dataTable.Add(dataLine);
+                                                i++;
                                                 continue;
                                             }
                                         }
@@ -897,7 +901,6 @@ namespace TorneLor.repository
                         worksheetPart.Worksheet = new Worksheet(newSheetData);
                         worksheetPart.Worksheet.Save();
 
-                        spreadsheetDocument.WorkbookPart.Workbook = workbookpart.Workbook;
                         spreadsheetDocument.WorkbookPart.Workbook.Save();
                         spreadsheetDocument.Close();
                         return true;

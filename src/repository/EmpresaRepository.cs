@@ -58,13 +58,11 @@ namespace TorneLor.repository
                     System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location),
                     DATA_EMPRESA_DIR), DATA_EMPRESA_FILE_NAME);
 
-                // CreateDirDataEmpresa returns true on failure as well, so this return never
-                // happens and the write is still attempted.
                 if (!CreateDirDataEmpresa()) return;
                 nombre = nombre.Replace('|', '-');
-                // A '|' in the rfc becomes '1' and in the name becomes '-', so the line always
-                // splits into exactly two fields.
-                rfc = rfc.Replace('|', '1').Trim();
+                // A '|' in the rfc or in the name becomes '-', so the line always splits into
+                // exactly two fields.
+                rfc = rfc.Replace('|', '-').Trim();
                 string text = rfc + '|' + nombre;
 
                 if (!System.IO.File.Exists(path))
@@ -89,8 +87,7 @@ namespace TorneLor.repository
         }
 
         /// <summary>
-        /// Each CreateDir method returns true even when creation fails; only the message box tells
-        /// the user.
+        /// Each CreateDir method returns false, after a message box, when creation fails.
         /// </summary>
         public bool CreateDirDataEmpresa()
         {
@@ -105,7 +102,7 @@ namespace TorneLor.repository
             catch(Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show("Error al crear el directorio");
-                return true;
+                return false;
             }
         }
 
@@ -122,7 +119,7 @@ namespace TorneLor.repository
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show("Error al crear el directorio");
-                return true;
+                return false;
             }
         }
 
@@ -139,7 +136,7 @@ namespace TorneLor.repository
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show("Error al crear el directorio");
-                return true;
+                return false;
             }
         }
 
@@ -156,7 +153,7 @@ namespace TorneLor.repository
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show("Error al crear el directorio");
-                return true;
+                return false;
             }
         }
     }
