@@ -16,14 +16,14 @@ namespace TorneLor.repository
     {
         /// <summary>
         /// Writes the matching rows to newPath and opens that file with its associated program. The
-        /// header row is always returned, so the "no results" message shows only when the sheet
-        /// could not be read at all.
+        /// header row is always returned, so the "no results" message shows when no data row
+        /// follows it.
         /// </summary>
         public void ExportarDatosParaExcel(string newPath, string pathFile, CEnums.TipoDocumento tipo, string filtro1, string filtro2)
         {
             ArchivosRepository archivosRepo = new ArchivosRepository();
             List<List<string>> datos = CargarDatos(pathFile, tipo, filtro1, filtro2);
-            if (datos != null && datos.Count > 0)
+            if (datos != null && datos.Count > 1)
             {
                 if (archivosRepo.BuildExcel(datos, newPath))
                 {

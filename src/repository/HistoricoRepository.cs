@@ -27,8 +27,8 @@ namespace TorneLor.repository
         }
 
         /// <summary>
-        /// Creates an empty workbook with one "Resultados" sheet if none exists. It returns true
-        /// even when creation fails. SaveAs needs the rfc folder to exist already.
+        /// Creates an empty workbook with one "Resultados" sheet if none exists. It returns false,
+        /// after a message, when creation fails. SaveAs needs the rfc folder to exist already.
         /// </summary>
         public bool ValidarExistenciaHistorico(string rfc)
         {
@@ -48,7 +48,7 @@ namespace TorneLor.repository
             catch (Exception ex)
             {
                 MessageBox.Show("Error al crear el archivo");
-                return true;
+                return false;
             }
         }
     }

@@ -11,8 +11,8 @@ namespace TorneLor.Tests
 {
     /// <summary>
     /// Builds Data Stage zips with a few rows of each type, and reads back the workbooks the import
-    /// writes. Rows of the month are 470-3456-4000001 (an import, A1), 470-3456-4000002 (an export,
-    /// A1) and 240-3456-4000003 (an import, V1).
+    /// writes. Pedimentos of the month are 470-3456-4000001 and 470-3456-4000004 (imports, A1),
+    /// 470-3456-4000002 (an export, A1) and 240-3456-4000003 (an import, V1).
     /// </summary>
     internal static class DataStage
     {
@@ -38,7 +38,7 @@ namespace TorneLor.Tests
             return Zip(
                 ("1234567_Resumen.asc", Resumen(rfc, fecha)),
                 ("1234567_501.asc", "Patente|Pedimento|SeccionAduanera|TipoOperacion|ClaveDocumento|SeccionAduaneraEntrada|CurpContribuyente|Rfc\n"
-                    + "3456|4000001|470|1|A1|470||" + rfc + "\n3456|4000002|470|2|A1|470||" + rfc + "\n3456|4000003|240|1|V1|240||" + rfc),
+                    + "3456|4000001|470|1|A1|470||" + rfc + "\n3456|4000002|470|2|A1|470||" + rfc + "\n3456|4000003|240|1|V1|240||" + rfc + "\n3456|4000004|470|1|A1|470||" + rfc),
                 ("1234567_510.asc", Encabezado510 + "\n3456|4000001|470|1|0|408|1|2024-05-02\n3456|4000002|470|1|0|100|1|2024-05-03\n3456|4000001|470|3|6|1500.5|1|2024-05-02"),
                 ("1234567_557.asc", "Patente|Pedimento|SeccionAduanera|Fraccion|SecuenciaFraccion|ClaveContribucion|FormaPago|ImportePago|FechaPagoReal\n"
                     + "3456|4000001|470|84713001|1|6|0|250|2024-05-02\n3456|4000001|470|84713001|1|6|0|50|2024-05-02\n3456|4000003|240|39269099|1|99|0|10|2024-05-04"),

@@ -20,7 +20,7 @@ namespace TorneLor.Tests
             return frmPrincipal;
         }
 
-        private static string CarpetaEmpresas()
+        internal static string CarpetaEmpresas()
         {
             return Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "files", "empresas");
         }
