@@ -22,7 +22,8 @@ namespace TorneLor.Tests
         [Fact]
         public void ElUsuarioDemoEntraYQuedaRecordado()
         {
-            FrmLogin frmLogin = Entrar(Correo, "Demo2026");
+            FrmLogin frmLogin = null;
+            Assert.Equal(0, Mensajes.Cerrar(() => frmLogin = Entrar(Correo, "Demo2026")));
 
             Assert.Equal(DialogResult.OK, frmLogin.DialogResult);
             Assert.Equal("Usuario Demo", frmLogin.Usuario.nombre);
@@ -30,7 +31,8 @@ namespace TorneLor.Tests
             Assert.Equal(Correo, new UsuarioRepository().ReadFileUser().NameUser);
 
             // The next start fills the e-mail, and an empty password signs in with the remembered hash.
-            FrmLogin siguiente = Entrar(null, "");
+            FrmLogin siguiente = null;
+            Assert.Equal(0, Mensajes.Cerrar(() => siguiente = Entrar(null, "")));
             Assert.Equal(DialogResult.OK, siguiente.DialogResult);
             Assert.Equal("Usuario Demo", siguiente.Usuario.nombre);
         }
