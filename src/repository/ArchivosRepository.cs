@@ -115,9 +115,9 @@ namespace TorneLor.repository
                         {
                             string concatenado = "";
                             //0=pedimento, 1=patente, 2= sección aduanera  PEDIMENTO=PATENTE-NUM_PEDIMENTO-1 ADUANA
-                            string parte1 = lineTemp.Length >= 7 ? lineTemp[6] : "";
-                            string parte2 = lineTemp.Length >= 7 ? lineTemp[5] : "";
-                            string parte3 = lineTemp.Length >= 7 ? lineTemp[7] : "";
+                            string parte1 = lineTemp.Length >= 8 ? lineTemp[6] : "";
+                            string parte2 = lineTemp.Length >= 8 ? lineTemp[5] : "";
+                            string parte3 = lineTemp.Length >= 8 ? lineTemp[7] : "";
 
                             // The result is field 7, field 6 and field 5 joined by '-'. For
                             // example, fields 5 to 7 of "12|34|56" give "56-34-12".
@@ -346,7 +346,7 @@ namespace TorneLor.repository
                                             }
                                         }
 
-                                        if (dataLine.Count >= 7)
+                                        if (dataLine.Count >= 9)
                                         {
                                             if (dataLine[8].ToLower() == "seccionaduaneraanterior" && dataLine[6].ToLower() == "pedimentoanterior" && dataLine[7].ToLower() == "patenteanterior")
                                             {
@@ -484,6 +484,9 @@ namespace TorneLor.repository
                             }
                         }
                     }
+
+                    zipFile.Close();
+                    zipInputStream.Close();
                 }
                 else
                 {
@@ -582,7 +585,7 @@ namespace TorneLor.repository
                                         }
                                     }
 
-                                    if (dataLine.Count >= 7)
+                                    if (dataLine.Count >= 9)
                                     {
                                         if (dataLine[8].ToLower() == "seccionaduaneraanterior" && dataLine[6].ToLower() == "pedimentoanterior" && dataLine[7].ToLower() == "patenteanterior")
                                         {
@@ -703,6 +706,9 @@ namespace TorneLor.repository
                         }
                     }
                 }
+
+                zipFile.Close();
+                zipInputStream.Close();
             }
             catch (Exception ex)
             {
@@ -734,6 +740,7 @@ namespace TorneLor.repository
                 }
             }
 
+            zipInputStream.Close();
             return datos;
         }
 
@@ -768,7 +775,8 @@ namespace TorneLor.repository
                     }
                 }
             }
-            
+            zipFile.Close();
+            zipInputStream.Close();
 
             if (rfcArchivo.ToLower() == rfc.ToLower())
             {
@@ -920,8 +928,8 @@ namespace TorneLor.repository
 
         /// <summary>
         /// Appends dataTable to the first worksheet of an existing workbook. The first row is
-        /// dropped because it is the header already present in the file. If anything throws, the
-        /// whole workbook at ExcelPath is deleted and false is returned.
+        /// dropped because it is the header already present in the file. If anything throws, false
+        /// is returned and the workbook at ExcelPath is left in place.
         /// </summary>
         public bool UpdateExcel(List<List<string>> dataTable, string ExcelPath)
         {
@@ -960,7 +968,6 @@ namespace TorneLor.repository
             }
             catch (Exception ex)
             {
-                System.IO.File.Delete(ExcelPath);
                 return false;
             }
         }

@@ -115,6 +115,47 @@ namespace TorneLor.Tests
         }
 
         [Fact]
+        public void Un701ConMenosColumnasSeImportaConElRestoDelZip()
+        {
+            string rfc = DataStage.Rfc();
+            FrmPrincipal frmPrincipal = Principal(rfc);
+            string encabezado = "Patente|Pedimento|SeccionAduanera|ClaveDocumento|FechaPago|PedimentoAnterior|PatenteAnterior";
+            string zip = DataStage.Zip(("1_Resumen.asc", DataStage.Resumen(rfc, "2024-05-01")),
+                ("1_701.asc", encabezado + "\n3456|4000009|470|R1|2024-05-20|4000001|3456"),
+                ("2_701.asc", encabezado + "|SeccionAduaneraAnterior\n3456|4000009|470|R1|2024-05-20|4000001|3456"),
+                ("1_510.asc", DataStage.Encabezado510 + "\n3456|4000001|470|1|0|408|1|2024-05-02"));
+
+            Assert.Equal(0, Mensajes.Cerrar(() => frmPrincipal.Importar(zip)));
+            Assert.Contains("Correctos: 4    Con error: 0", frmPrincipal.txtResultado.Text);
+
+            frmPrincipal.AgregarEmpresa(DataStage.Rfc(), "Otra empresa");
+            frmPrincipal.chkSinValidarRfc.Checked = true;
+            Assert.Equal(0, Mensajes.Cerrar(() => frmPrincipal.Importar(zip)));
+            Assert.Contains("Correctos: 4    Con error: 0", frmPrincipal.txtResultado.Text);
+            frmPrincipal.Close();
+        }
+
+        [Fact]
+        public void UnHistoricoAbiertoEnOtroProgramaNoSeBorra()
+        {
+            string rfc = DataStage.Rfc();
+            FrmPrincipal frmPrincipal = Principal(rfc);
+            frmPrincipal.Importar(DataStage.Mes(rfc, "2024-05-01"));
+            string historico = archivos.GetFileHistoricoActualPath("510.xlsx", rfc);
+
+            using (new FileStream(historico, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Assert.Equal(0, Mensajes.Cerrar(() => frmPrincipal.Importar(DataStage.Mes(rfc, "2024-06-01"))));
+            }
+
+            Assert.Contains("Correctos: 6    Con error: 1", frmPrincipal.txtResultado.Text);
+            Assert.Contains("1234567_510.asc: Error guardar los datos del historico actual", frmPrincipal.txtResultado.Text);
+            Assert.True(File.Exists(historico));
+            Assert.Equal(4, DataStage.Filas(historico).Count);
+            frmPrincipal.Close();
+        }
+
+        [Fact]
         public void UnaCarpetaQueNoSePuedeCrearDaFalse()
         {
             string rfc = DataStage.Rfc();
