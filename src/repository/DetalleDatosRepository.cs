@@ -10,14 +10,14 @@ namespace TorneLor.repository
 {
     /// <summary>
     /// Builds filtered copies of a spreadsheet's rows. The sheet is read through GetSheetData from
-    /// the base class; every cell is read as CellValue.Text, so a cell with no value throws.
+    /// the base class, which gives every cell a value; every cell is read as CellValue.Text.
     /// </summary>
     public class DetalleDatosRepository : ResumenDatosRepository
     {
         /// <summary>
         /// Writes the matching rows to newPath and opens that file with its associated program. The
         /// header row is always returned, so the "no results" message shows when no data row
-        /// follows it.
+        /// follows it, or when the sheet could not be read.
         /// </summary>
         public void ExportarDatosParaExcel(string newPath, string pathFile, CEnums.TipoDocumento tipo, string filtro1, string filtro2)
         {
@@ -42,8 +42,8 @@ namespace TorneLor.repository
 
         /// <summary>
         /// Returns the first row unchanged as the header, then only the data rows that match the
-        /// filter for the given type. Any exception stops the scan and returns the rows gathered so
-        /// far after the message.
+        /// filter for the given type. Any exception stops the scan and returns null after the
+        /// message, so no partial list is exported.
         /// </summary>
         private List<List<string>> CargarDatos(string pathFile, CEnums.TipoDocumento tipo, string filtro1,  string filtro2)
         {
@@ -64,8 +64,6 @@ namespace TorneLor.repository
                             List<string> rowlist = new List<string>();
                             foreach (Cell cell in cells)
                             {
-                                // A header cell with no CellValue throws here and ends the whole
-                                // read.
                                 rowlist.Add(cell.CellValue.Text);
                             }
                             lista.Add(rowlist);
@@ -112,15 +110,16 @@ namespace TorneLor.repository
                 catch (Exception ex)
                 {
                     MessageBox.Show("Error al obtener los datos del archivo " + pathFile);
+                    lista = null;
                 }
             }
             return lista;
         }
 
         /// <summary>
-        /// The filters compare fixed positions in the row's list of cells, not column letters.
-        /// Cells left out of the file shift the positions, and a row with fewer cells throws
-        /// ArgumentOutOfRangeException.
+        /// The filters compare fixed positions in the row's list of cells, not column letters;
+        /// GetSheetData puts back the cells that the file leaves out. A row with fewer cells than
+        /// the position throws ArgumentOutOfRangeException.
         /// </summary>
         private List<string> DatosDetalleDerechos(List<Cell> cells, string filtro1, string filtro2)
         {

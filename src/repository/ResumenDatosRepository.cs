@@ -5,6 +5,7 @@ using TorneLor.catalogos;
 using TorneLor.models;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -44,8 +45,8 @@ namespace TorneLor.repository
         }
 
         /// <summary>
-        /// Opens the first worksheet part of the workbook. Returns null when the file can't be
-        /// opened or has no sheet, after showing a message, so callers must check for null.
+        /// Opens the first worksheet part of the workbook, read-only. Returns null when the file
+        /// can't be opened or has no sheet, after showing a message, so callers must check for null.
         /// </summary>
         public SheetData GetSheetData(string excelPath)
         {
@@ -53,9 +54,46 @@ namespace TorneLor.repository
 
             try
             {
-                using (SpreadsheetDocument spreadsheetDocument = SpreadsheetDocument.Open(excelPath, true))
+                using (SpreadsheetDocument spreadsheetDocument = SpreadsheetDocument.Open(excelPath, false))
                 {
                     sheetData = spreadsheetDocument.WorkbookPart.WorksheetParts.First().Worksheet.Elements<SheetData>().First();
+                    // A workbook saved by Excel keeps its text in the shared string table and leaves
+                    // blank cells out. Each cell gets its text back, and each row a cell for every
+                    // column up to the widest row before it, so the readers' positions hold.
+                    List<SharedStringItem> textos = spreadsheetDocument.WorkbookPart.SharedStringTablePart?.SharedStringTable.Elements<SharedStringItem>().ToList();
+                    int columnas = 0;
+                    foreach (Row fila in sheetData.Elements<Row>())
+                    {
+                        int columna = 0;
+                        foreach (Cell celda in fila.Elements<Cell>().ToList())
+                        {
+                            int destino = 0;
+                            foreach (char letra in (celda.CellReference?.Value ?? "").TakeWhile(char.IsLetter))
+                            {
+                                destino = destino * 26 + letra - 'A' + 1;
+                            }
+                            for (; columna < destino - 1; columna++)
+                            {
+                                fila.InsertBefore(new Cell { DataType = CellValues.String, CellValue = new CellValue("") }, celda);
+                            }
+
+                            if (celda.DataType != null && celda.DataType.Value == CellValues.SharedString && textos != null)
+                            {
+                                celda.CellValue = new CellValue(textos[int.Parse(celda.CellValue.Text)].InnerText);
+                                celda.DataType = CellValues.String;
+                            }
+                            else if (celda.CellValue == null)
+                            {
+                                celda.CellValue = new CellValue("");
+                            }
+                            columna++;
+                        }
+                        for (; columna < columnas; columna++)
+                        {
+                            fila.Append(new Cell { DataType = CellValues.String, CellValue = new CellValue("") });
+                        }
+                        columnas = columna;
+                    }
                     spreadsheetDocument.Close();
                 }
             }
@@ -101,9 +139,9 @@ namespace TorneLor.repository
                         claveFormaPago = celdas[5].CellValue.Text;
                         CFormasPago.FormasPago.TryGetValue(claveFormaPago, out formaPago);
 
-                        // Double.Parse follows the current culture, so the decimal separator
-                        // depends on the machine's regional settings.
-                        importe = Double.Parse(celdas[6].CellValue.Text); 
+                        // Amounts are written with a dot, whatever the machine's regional
+                        // settings.
+                        importe = Double.Parse(celdas[6].CellValue.Text, CultureInfo.InvariantCulture); 
 
                         SetElementResult510(result510, claveContribucion, contribucion, claveFormaPago, formaPago, importe);
 
@@ -191,7 +229,7 @@ namespace TorneLor.repository
                         claveFormaPago = celdas[7].CellValue.Text;
                         CFormasPago.FormasPago.TryGetValue(claveFormaPago, out formaPago);
 
-                        importe = Double.Parse(celdas[8].CellValue.Text);
+                        importe = Double.Parse(celdas[8].CellValue.Text, CultureInfo.InvariantCulture);
 
                         SetElementResult557(result557, claveContribucion, contribucion, claveFormaPago, formaPago, importe);
 
@@ -407,8 +445,8 @@ namespace TorneLor.repository
                         List<Cell> celdas = row.Elements<Cell>().ToList();
 
                         tipoOperacion = celdas[28].CellValue.Text;
-                        valorComercial = decimal.Parse(celdas[10].CellValue.Text);
-                        valorDolares = decimal.Parse(celdas[11].CellValue.Text);
+                        valorComercial = decimal.Parse(celdas[10].CellValue.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture);
+                        valorDolares = decimal.Parse(celdas[11].CellValue.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture);
 
 
                         SetElementResult551(result, tipoOperacion, valorComercial, valorDolares);

@@ -3,6 +3,7 @@ using OfficeOpenXml;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -61,6 +62,55 @@ namespace TorneLor.Tests
                 resumen.GetResumenDatos510(Hoja("510")).Select(r => string.Join("|", r.ClaveContribucion, r.Contribucion, r.ClaveFormaPago, r.FormaPago, r.Cantidad, r.Importe)));
             Assert.Equal(new[] { "6|IMPUESTO GENERAL DE IMPORTACION/EXPORTACION.|0|EFECTIVO.|2|300", "99||0|EFECTIVO.|1|10" },
                 resumen.GetResumenDatos557(Hoja("557")).Select(r => string.Join("|", r.ClaveContribucion, r.Contribucion, r.ClaveFormaPago, r.FormaPago, r.Cantidad, r.Importe)));
+        }
+
+        [Fact]
+        public void LosImportesSeLeenConPuntoDecimalEnCualquierConfiguracionRegional()
+        {
+            CultureInfo cultura = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("es-ES");
+            try
+            {
+                Assert.Equal(1500.5, resumen.GetResumenDatos510(Hoja("510"))[1].Importe);
+                Assert.Equal(15.0m, resumen.GetDatos551(Hoja("551"))[0].ValorComercial);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = cultura;
+            }
+        }
+
+        /// <summary>
+        /// Saves a month workbook again the way Excel does: text in the shared string table, blank
+        /// cells left out. Here the HoraSeleccion of the semaforo rows is blank.
+        /// </summary>
+        [Fact]
+        public void UnLibroGuardadoPorExcelDaElMismoResumenYDetalle()
+        {
+            foreach (string tipo in new[] { "510", "Sel" })
+            {
+                var filas = DataStage.Filas(Archivo(tipo));
+                File.Delete(Archivo(tipo));
+                using (ExcelPackage package = new ExcelPackage(new FileInfo(Archivo(tipo))))
+                {
+                    ExcelWorksheet hoja = package.Workbook.Worksheets.Add("Resultados");
+                    for (int i = 0; i < filas.Count; i++)
+                    {
+                        for (int j = 0; j < filas[i].Length; j++)
+                        {
+                            if (i == 0 || j != 7) hoja.Cells[i + 1, j + 1].Value = filas[i][j];
+                        }
+                    }
+                    package.Save();
+                }
+            }
+
+            Assert.Equal(new[] { "1|0|2|508", "3|6|1|1500.5" },
+                resumen.GetResumenDatos510(Hoja("510")).Select(r => string.Join("|", r.ClaveContribucion, r.ClaveFormaPago, r.Cantidad, r.Importe)));
+            var semaforo = resumen.GetResumenDatosSel(Hoja("Sel"));
+            Assert.Equal(new[] { 1, 2 }, new[] { semaforo.Rojos, semaforo.Verdes });
+            var rojos = Exportado(path => frmPrincipal.ExportarDetalle(frmPrincipal.dgvSemaforo, 0, 0, path));
+            Assert.Equal(new[] { "470-3456-4000001", "", "0" }, rojos[1].Where((celda, j) => j == 0 || j == 7 || j == 8));
         }
 
         [Fact]
