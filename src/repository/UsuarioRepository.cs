@@ -33,11 +33,11 @@ namespace TorneLor.repository
 
                 string[] readText = File.ReadAllLines(_filePath, Encoding.UTF8);
 
-                if (readText.Length >= 0)
+                if (readText.Length > 0)
                 {
                     resultLogin.NameUser = readText[0];
                 }
-                if (readText.Length >= 1)
+                if (readText.Length > 1)
                 {
                     resultLogin.PasswordHash = readText[1];
                 }
