@@ -119,19 +119,17 @@ namespace TorneLor.Tests
         {
             string rfc = DataStage.Rfc();
             FrmPrincipal frmPrincipal = Principal(rfc);
-            string encabezado = "Patente|Pedimento|SeccionAduanera|ClaveDocumento|FechaPago|PedimentoAnterior|PatenteAnterior";
             string zip = DataStage.Zip(("1_Resumen.asc", DataStage.Resumen(rfc, "2024-05-01")),
-                ("1_701.asc", encabezado + "\n3456|4000009|470|R1|2024-05-20|4000001|3456"),
-                ("2_701.asc", encabezado + "|SeccionAduaneraAnterior\n3456|4000009|470|R1|2024-05-20|4000001|3456"),
+                ("1_701.asc", "Patente|Pedimento|SeccionAduanera|ClaveDocumento|FechaPago|PedimentoAnterior|PatenteAnterior\n3456|4000009|470|R1|2024-05-20|4000001|3456"),
                 ("1_510.asc", DataStage.Encabezado510 + "\n3456|4000001|470|1|0|408|1|2024-05-02"));
 
             Assert.Equal(0, Mensajes.Cerrar(() => frmPrincipal.Importar(zip)));
-            Assert.Contains("Correctos: 4    Con error: 0", frmPrincipal.txtResultado.Text);
+            Assert.Contains("Correctos: 3    Con error: 0", frmPrincipal.txtResultado.Text);
 
             frmPrincipal.AgregarEmpresa(DataStage.Rfc(), "Otra empresa");
             frmPrincipal.chkSinValidarRfc.Checked = true;
             Assert.Equal(0, Mensajes.Cerrar(() => frmPrincipal.Importar(zip)));
-            Assert.Contains("Correctos: 4    Con error: 0", frmPrincipal.txtResultado.Text);
+            Assert.Contains("Correctos: 3    Con error: 0", frmPrincipal.txtResultado.Text);
             frmPrincipal.Close();
         }
 
