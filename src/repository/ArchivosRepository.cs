@@ -735,7 +735,7 @@ namespace TorneLor.repository
 
                 if (nombreArchivo.Contains("_Resumen"))
                 {
-                    datos = GeDatosResumenArchivo(zipInputStream);
+                    datos = GetDatosResumenArchivo(zipInputStream);
                     break;
                 }
             }
@@ -828,7 +828,7 @@ namespace TorneLor.repository
         /// in any other form throws. The month is padded to two digits: May gives "05", matching
         /// the month folder names. Blank RFC or date gives null.
         /// </summary>
-        public DatosResumen GeDatosResumenArchivo(Stream zipStream)
+        public DatosResumen GetDatosResumenArchivo(Stream zipStream)
         {
             DatosResumen datos = new DatosResumen();
             string fecha = "";
