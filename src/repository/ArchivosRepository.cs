@@ -408,9 +408,9 @@ namespace TorneLor.repository
 
                             // BuildExcel returns true when the month workbook was written. The
                             // histories are only touched after that succeeds.
-                            bool errorExcel = BuildExcel(dataTable, path_destino);
+                            bool excelGuardado = BuildExcel(dataTable, path_destino);
 
-                            if (errorExcel)
+                            if (excelGuardado)
                             {
                                 bool addExcelAnio = false;
                                 bool addExcelActual = false;
@@ -637,9 +637,9 @@ namespace TorneLor.repository
                             i++;
                         }
 
-                        bool errorExcel = BuildExcel(dataTable, path_destino);
+                        bool excelGuardado = BuildExcel(dataTable, path_destino);
 
-                        if (errorExcel)
+                        if (excelGuardado)
                         {
                             bool addExcelAnio = false;
                             bool addExcelActual = false;
@@ -935,7 +935,7 @@ namespace TorneLor.repository
         {
             try
             {
-                using (SpreadsheetDocument spreadsheetDocument2 = SpreadsheetDocument.Open(ExcelPath, isEditable: true))
+                using (SpreadsheetDocument spreadsheetDocument = SpreadsheetDocument.Open(ExcelPath, isEditable: true))
                 {
                     //Creamos nuestra tabla completa
                     var sheetData = CreateSheetData(dataTable);
@@ -946,18 +946,18 @@ namespace TorneLor.repository
                         // Removes the header row. A table holding only a header therefore appends
                         // nothing, yet still returns true.
                         sheetData.RemoveAt(0);
-                        WorkbookPart workbookPart = spreadsheetDocument2.WorkbookPart;
+                        WorkbookPart workbookPart = spreadsheetDocument.WorkbookPart;
                         WorksheetPart worksheetPart = workbookPart.WorksheetParts.First();
 
                         //Add a element into the worksheet that we want
-                        SheetData sheetData2 = worksheetPart.Worksheet.Elements<SheetData>().First();
+                        SheetData sheetDataExistente = worksheetPart.Worksheet.Elements<SheetData>().First();
                         sheetData.ForEach(row => {
-                            sheetData2.Append(row);
+                            sheetDataExistente.Append(row);
                         });
 
                         worksheetPart.Worksheet.Save();
-                        spreadsheetDocument2.WorkbookPart.Workbook.Save();
-                        spreadsheetDocument2.Close();
+                        spreadsheetDocument.WorkbookPart.Workbook.Save();
+                        spreadsheetDocument.Close();
                         return true;
                     }
                     else
