@@ -349,7 +349,7 @@ namespace TorneLor.repository
 
 
         /// <summary>
-        /// Counts rows for each pair of values read from columns 4 and 5.
+        /// Counts rows for each operation type (column 4) and document key (column 5).
         /// </summary>
         public List<Result501> GetResumenDatos501(SheetData sheetData)
         {
@@ -369,11 +369,11 @@ namespace TorneLor.repository
                     {
                         List<Cell> celdas = row.Elements<Cell>().ToList();
 
-                        claveDocumento = celdas[4].CellValue.Text;
-                        tipoOperacion = celdas[5].CellValue.Text;
+                        tipoOperacion = celdas[4].CellValue.Text;
+                        claveDocumento = celdas[5].CellValue.Text;
 
 
-                        SetElementResult501(result, claveDocumento, tipoOperacion);
+                        SetElementResult501(result, tipoOperacion, claveDocumento);
 
                     }
                     else
