@@ -895,7 +895,7 @@ namespace TorneLor.repository
                         var sheets = new Sheets();
                         // The only sheet is always named "Resultados". UpdateExcel relies on the
                         // workbook having this single worksheet.
-                        var sheet = new Sheet() { Name = $"Resultados", SheetId = 1, Id = workSheetID };
+                        var sheet = new Sheet() { Name = "Resultados", SheetId = 1, Id = workSheetID };
                         sheets.Append(sheet);
 
                         //Finalmente agregamos todo al workbookpart, lo guardamos y listo!
@@ -1036,7 +1036,7 @@ namespace TorneLor.repository
                     Row row = new Row();
                     List<string> columnas = dataTable[i];
                     //El tamaño del arreglo será = al tamaño de la fila
-                    Cell[] cells = new Cell[columnas.Count > 0 ? columnas.Count : 0];
+                    Cell[] cells = new Cell[columnas.Count];
 
                     //Por cada columna en la ubicación y==i | Se agrega la información correspondiente a esa ubicación
                     for (int j = 0; j < columnas.Count; j++)
